@@ -1,7 +1,7 @@
 using Launcher.Settings;
-using WebProtocol = SeldaFen.LoginEnterprise.Client;
-using WebContract = SeldaFen.LoginEnterprise.Contracts;
-using SeldaFen.LoginEnterprise.Contracts.Runtime.UserSessions;
+using WebProtocol = LoginPi.LoginEnterprise.Client;
+using WebContract = LoginPi.LoginEnterprise.Contracts;
+using LoginPi.LoginEnterprise.Contracts.Runtime.UserSessions;
 using Launcher.Services.ActivityViewModel;
 using System;
 using System.Collections.Generic;
