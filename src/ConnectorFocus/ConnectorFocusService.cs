@@ -94,6 +94,10 @@ namespace Launcher.Services.ConnectorFocus
                 connectionWindows = _connectionWindows.OrderBy(c => c.UserSessionId).ToArray();
             }
 
+            // The last window may have been removed since the count was checked.
+            if (connectionWindows.Length == 0)
+                return;
+
             // The index is not reset when windows are removed; if it runs past the end it wraps to
             // 0, e.g. with 3 windows it goes 0, 1, 2, 0.
             _lastFocusedIndex++;

@@ -69,6 +69,11 @@ namespace Launcher.Resources
             {
                 return $"{action} in {seconds} seconds";
             }
+
+            public static string RestartFailed(string message)
+            {
+                return $"The restart failed: {message}";
+            }
         }
 
         public static class Bootstrapping

@@ -73,9 +73,14 @@ namespace Launcher.Services.Shutdown
                     Restart();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // ignored
+                // Logs the failure and clears the flag, so a later Shutdown can try again.
+                Log(TextResources.Shutdown.RestartFailed(ex.Message), LogLevel.Error);
+                lock (_shutdownLock)
+                {
+                    _isShuttingDown = false;
+                }
             }
         }
 
