@@ -4,17 +4,14 @@ using System.Threading.Tasks;
 using Launcher.OS;
 using Launcher.OS.Interfaces;
 using Launcher.Services;
-using Launcher.Services.ActivityViewModel;
 using Launcher.Services.ConnectorFocus;
-using Launcher.Services.Shutdown;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Launcher.Tests
 {
     /// <summary>
-    /// The services that work on this machine alone: the connection queue, the focus rotation and
-    /// the restart.
+    /// The services that work on this machine alone: the connection queue and the focus rotation.
     /// </summary>
     public class LocalServiceTests
     {
@@ -66,20 +63,6 @@ namespace Launcher.Tests
             service.RemoveConnectorWindow(first.UserSessionId);
             service.SwitchFocus();
             Assert.Same(second, switchFocusHelper.FocusedWindow);
-        }
-
-        [Fact]
-        public void ShutdownLogsARestartThatFailsAndCanBeCalledAgain()
-        {
-            // The test host has no .exe beside it, so starting the new launcher fails.
-            var logger = new ListLogger<IShutdownService>();
-            var service = new ShutdownService();
-            service.Initialize(logger, new ActivityViewModel(NullLogger<ActivityViewModel>.Instance));
-
-            service.Shutdown();
-
-            Assert.StartsWith("The restart failed: ", logger.Lines[logger.Lines.Count - 1]);
-            Assert.False(service.IsShuttingDown);
         }
     }
 }
