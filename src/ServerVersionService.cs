@@ -27,16 +27,16 @@ namespace Launcher.Services
 
         public async Task UpdateServerUrlAndVersion()
         {
-            Configuration systemConfigurationClient = await _systemConfigurationClient.Get();
+            Configuration systemConfiguration = await _systemConfigurationClient.Get();
             // The port is shown only when it differs from the scheme default, e.g. "host:8443" but
             // plain "host" for https on 443.
             string serverHost = _launcherSettings.ServerUrl.Host;
             if (!_launcherSettings.ServerUrl.IsDefaultPort)
                 serverHost += $":{_launcherSettings.ServerUrl.Port}";
-            _activityViewModel.ServerVersion = systemConfigurationClient.VersionNumber;
+            _activityViewModel.ServerVersion = systemConfiguration.VersionNumber;
             _activityViewModel.ServerHost = serverHost;
             var launcherVersion = TextResources.Bootstrapping.LoginPiLauncherVersion(_launcherSettings.LauncherVersion);
-            var serverVersion = TextResources.Bootstrapping.LoginPiServerVersion(systemConfigurationClient.VersionNumber);
+            var serverVersion = TextResources.Bootstrapping.LoginPiServerVersion(systemConfiguration.VersionNumber);
             // Both lines are joined with CRLF into one shared value, while each line is also
             // logged on its own.
             _version.Value = $"{launcherVersion}\r\n{serverVersion}";

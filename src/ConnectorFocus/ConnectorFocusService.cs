@@ -72,16 +72,16 @@ namespace Launcher.Services.ConnectorFocus
         public void SwitchFocus()
         {
             // True when at least one window is registered.
-            var count = false;
+            var hasConnectionWindows = false;
             lock (_connectionWindows)
             {
                 if (_connectionWindows.Count > 0)
                 {
-                    count = true;
+                    hasConnectionWindows = true;
                 }
             }
 
-            if (!count)
+            if (!hasConnectionWindows)
             {
                 _logger.LogTrace(TextResources.ConnectorFocus.NoActiveConnectionWindows());
                 return;
