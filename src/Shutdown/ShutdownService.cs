@@ -19,12 +19,10 @@ namespace Launcher.Services.Shutdown
         {
             get
             {
-                bool isShuttingDown;
                 lock (_shutdownLock)
                 {
-                    isShuttingDown = _isShuttingDown;
+                    return _isShuttingDown;
                 }
-                return isShuttingDown;
             }
         }
 
@@ -118,16 +116,16 @@ namespace Launcher.Services.Shutdown
                 Thread.Sleep(1000);
             }
         }
-        private void Log(string actionMessage, LogLevel level)
+        private void Log(string message, LogLevel level)
         {
             // Falls back to the console when Initialize has not been called yet.
             if (_logger == null)
             {
-                Console.WriteLine(actionMessage);
+                Console.WriteLine(message);
                 return;
             }
 
-            _logger.Log(level, actionMessage);
+            _logger.Log(level, message);
         }
     }
 }
