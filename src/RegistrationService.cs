@@ -58,7 +58,7 @@ namespace Launcher.Services
             // the server wants it updated.
             _activityViewModel.LauncherIsDisabled = !launcher.Enabled;
             if (!launcher.Enabled)
-                _logger.LogWarning(TextResources.Launcher.LauncherNeedsUpdate() ?? "");
+                _logger.LogWarning(TextResources.Launcher.LauncherNeedsUpdate());
 
             _logger.LogInformation(TextResources.Launcher.ConnectedToServer(launcherName));
         }
